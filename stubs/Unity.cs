@@ -1,5 +1,5 @@
-// A plain stand-in of Unity, its adverts and a Standard Assets character: only what the game calls. No
-// rendering, scale, physics steps, animation (bones keep their first pose), adverts or viewport x and y.
+// A plain stand-in of Unity, its ad service and a Standard Assets character: only what the game calls.
+// No rendering, scale, physics steps, animation (bones keep their first pose), adverts or viewport x, y.
 global using Vector3 = System.Numerics.Vector3;
 global using Quaternion = System.Numerics.Quaternion;
 using System;
@@ -235,7 +235,6 @@ namespace UnityEngine {
 
 	public class Collider : Component { public float radius = 0.5f; }
 
-
 	public class Rigidbody : Component {
 		public Vector3 velocity;
 		public void AddForce(Vector3 force) => velocity += force * Time.deltaTime;
@@ -265,6 +264,7 @@ namespace UnityEngine {
 	}
 
 	public class Renderer : Component { }
+
 	public class Camera : Component {
 		public static Camera main => FindObjectsOfType<Camera>().FirstOrDefault();
 		public Vector3 WorldToViewportPoint(Vector3 p) => new(0, 0, transform.InverseTransformPoint(p).z);
