@@ -43,7 +43,7 @@ public class MachineGunController : MonoBehaviour {
 					// This needs at least two Rigidbodies under the character.
 					target = (cl.GetComponentsInChildren<Rigidbody>()[1]).transform;
 				} else if (Vector3.Distance (cl.transform.position, transform.position) < Vector3.Distance (target.position, transform.position)) {
-					target = cl.GetComponentInChildren<Rigidbody>().transform;
+					target = (cl.GetComponentsInChildren<Rigidbody>()[1]).transform;
 				}
 			}
 		}
