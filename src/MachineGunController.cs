@@ -41,9 +41,9 @@ public class MachineGunController : MonoBehaviour {
 			if (transform.root.InverseTransformPoint (cl.transform.position).normalized.z > 0.7f) {
 				if (target == null) {
 					// This needs at least two Rigidbodies under the character.
-					target = (cl.GetComponentsInChildren<Rigidbody>()[1]).transform;
+					target = cl.GetComponentsInChildren<Rigidbody>()[1].transform;
 				} else if (Vector3.Distance (cl.transform.position, transform.position) < Vector3.Distance (target.position, transform.position)) {
-					target = (cl.GetComponentsInChildren<Rigidbody>()[1]).transform;
+					target = cl.GetComponentsInChildren<Rigidbody>()[1].transform;
 				}
 			}
 		}
@@ -94,13 +94,13 @@ public class MachineGunController : MonoBehaviour {
 				if (hit.rigidbody != null) {
 					if (hit.transform.root.GetComponent<CharLife>()) {
 						hit.transform.root.GetComponent<CharLife>().SetDamage(10);
-						obj = (Transform)	Instantiate (blood, hit.point, new Quaternion());
+						obj = Instantiate (blood, hit.point, new Quaternion());
 						Destroy (obj.gameObject, 1.5f);
 					}
 					// The push goes along forward tilted 45 degrees upward.
 					hit.rigidbody.AddForce ( (transform.forward + Vector3.up * 1f).normalized * 10000);
 				} else {
-					obj = (Transform)	Instantiate (sparks, hit.point, new Quaternion());
+					obj = Instantiate (sparks, hit.point, new Quaternion());
 					Destroy (obj.gameObject, 0.3f);
 				}
 			}
