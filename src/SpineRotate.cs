@@ -37,11 +37,11 @@ public class SpineRotate : MonoBehaviour {
 				transform.rotation *= Quaternion.AngleAxis(ang_cur + up_rot , axisUp.normalized);
 				transform.rotation *= Quaternion.AngleAxis(rt_rot , axisRt.normalized);
 				if (mgc.target) {
-					Vector3 ddd = mgc.transform.InverseTransformPoint(mgc.target.position);
+					Vector3 toTarget = mgc.transform.InverseTransformPoint(mgc.target.position);
 					// The aim moves at most 1 degree per frame toward the target and is clamped to
 					// ±45.
-					up_rot += ddd.normalized.x;
-					rt_rot -= ddd.normalized.y;
+					up_rot += toTarget.normalized.x;
+					rt_rot -= toTarget.normalized.y;
 					up_rot = Mathf.Clamp (up_rot, -45, 45);
 					rt_rot = Mathf.Clamp (rt_rot, -45, 45);
 				} else {
